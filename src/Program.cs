@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 
 namespace SporeSNR
 {
@@ -63,9 +64,9 @@ namespace SporeSNR
             foreach (string foundSong in foundSongs)
             {
                 Console.WriteLine("Found match for " + foundSong);
-                // File.Move throws if audio~ already holds a file of that name, which stops the
-                // whole run, so the thumbnails copied in the first loop stay while later tracks
-                // get no property files.
+                // A track of that name already in audio~, as on a rerun, is replaced; File.Move
+                // alone would throw and stop the whole run.
+                File.Delete(Environment.CurrentDirectory + "\\audio~\\" + foundSong + ".snr");
                 File.Move(Environment.CurrentDirectory + "\\" + foundSong + ".snr", Environment.CurrentDirectory + "\\audio~\\" + foundSong + ".snr");
                 StreamWriter writer = null;
                 // File.Create truncates an existing prop file, so a rerun rewrites it instead of
@@ -76,11 +77,11 @@ namespace SporeSNR
                 writer.WriteLine("  <key name=\"parent\" groupid=\"PaletteItems\" instanceid=\"#2DF0C3D9\" typeid=\"prop\" />");
                 // The same bare file name goes into the music id, the display name and the sample
                 // key, so all three files of one track stay tied together.
-                writer.WriteLine("  <uint32 name=\"adventureMusicId\">$" + foundSong + "</uint32>");
+                writer.WriteLine("  <uint32 name=\"adventureMusicId\">$" + SecurityElement.Escape(foundSong) + "</uint32>");
                 writer.WriteLine("  <key name=\"modelMeshLOD0\" groupid=\"#AB977819\" instanceid=\"#937B42A1\" typeid=\"rw4\" />");
                 writer.WriteLine("  <key name=\"paletteItemPlacedAsset\" groupid=\"civicobjects\" instanceid=\"#E5855B05\" typeid=\"#074E0069\" />");
                 writer.WriteLine("  <texts name=\"sporepediaName\">");
-                writer.WriteLine("    <text>" + foundSong + "</text>");
+                writer.WriteLine("    <text>" + SecurityElement.Escape(foundSong) + "</text>");
                 writer.WriteLine("  </texts>");
                 writer.WriteLine("  <bool name=\"sporepediaShow\">true</bool>");
                 writer.WriteLine("</properties>");
@@ -94,7 +95,7 @@ namespace SporeSNR
                 writer.WriteLine("  <bool name=\"islooped\">true</bool>");
                 writer.WriteLine("  <key name=\"musicTemplate\" instanceid=\"#869DB904\" />");
                 writer.WriteLine("  <keys name=\"samples\">");
-                writer.WriteLine("    <key instanceid=\"" + foundSong + "\" />");
+                writer.WriteLine("    <key instanceid=\"" + SecurityElement.Escape(foundSong) + "\" />");
                 writer.WriteLine("  </keys>");
                 writer.WriteLine("  <uint32 name=\"#BA03D0CD\">5</uint32>");
                 writer.WriteLine("</properties>");

@@ -57,6 +57,12 @@ namespace SporeSNR.Tests
             Assert.True(File.Exists(Path.Combine(folder, "notes.txt")));
             Assert.True(File.Exists(Path.Combine(folder, "SongName.png")));
             Assert.Contains("Completed after", output);
+
+            // A rerun replaces the track already in audio~ and still writes the other track's files.
+            File.WriteAllText(Path.Combine(folder, "Battle.snr"), "new");
+            Import("Intro.snr");
+            Assert.Equal("new", File.ReadAllText(Path.Combine(folder, "audio~", "Battle.snr")));
+            Assert.True(File.Exists(Path.Combine(folder, "PaletteItems", "Intro.prop.xml")));
         }
 
         [Fact]
