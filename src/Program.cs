@@ -10,7 +10,7 @@ namespace SporeSNR
         public static void Main()
         {
             Console.Title = "Spore SNR Importer";
-            var elapsedSeconds = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+            var startTimeSeconds = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 
             // All paths are built by string concatenation with backslashes, which ties the tool to
             // Windows-style paths.
@@ -108,7 +108,7 @@ namespace SporeSNR
 
             var endTimeSeconds = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
             // Truncating to int reports any run shorter than one second as 0 seconds.
-            Console.WriteLine("Completed after " + (int)(endTimeSeconds - elapsedSeconds) + " seconds.");
+            Console.WriteLine("Completed after " + (int)(endTimeSeconds - startTimeSeconds) + " seconds.");
             Console.WriteLine("Press any key to continue...");
             // Waiting for a key keeps the console window open when the tool is started by
             // double-click.
