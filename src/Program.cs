@@ -68,10 +68,9 @@ namespace SporeSNR
                 // alone would throw and stop the whole run.
                 File.Delete(Environment.CurrentDirectory + "\\audio~\\" + foundSong + ".snr");
                 File.Move(Environment.CurrentDirectory + "\\" + foundSong + ".snr", Environment.CurrentDirectory + "\\audio~\\" + foundSong + ".snr");
-                StreamWriter writer = null;
                 // File.Create truncates an existing prop file, so a rerun rewrites it instead of
                 // appending.
-                writer = new StreamWriter(File.Create(Environment.CurrentDirectory + "\\PaletteItems\\" + foundSong + ".prop.xml"));
+                StreamWriter writer = new StreamWriter(File.Create(Environment.CurrentDirectory + "\\PaletteItems\\" + foundSong + ".prop.xml"));
                 writer.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
                 writer.WriteLine("<properties>");
                 writer.WriteLine("  <key name=\"parent\" groupid=\"PaletteItems\" instanceid=\"#2DF0C3D9\" typeid=\"prop\" />");
